@@ -7,7 +7,7 @@ namespace CameraLib
 {
     // @interface Barcode2DScanner : NSObject
     [BaseType (typeof(NSObject))]
-    interface Barcode2DScanner
+    interface IBarcode2DScanner
     {
         /// <summary>
         /// Export binds this method to the native Objective-C selector, so the string must match
@@ -21,6 +21,6 @@ namespace CameraLib
         /// reordering breaks the native call.
         /// </summary>
         [Export ("scanGrayscaleImage:Width:Height:Encoding:")]
-        NSString ScanGrayscaleImage (AVMetadataMachineReadableCodeObject pp_image, int width, int height, nuint encoding);
+        NSString ScanGrayscaleImage (IntPtr pp_image, int width, int height, nuint encoding);
     }
 }

@@ -10,7 +10,7 @@ namespace DriverLicenseParser {
 	/// Export string must match the Objective-C selector name exactly.
 	/// </summary>
 	[BaseType (typeof (NSObject))]
-	interface DriverLicense {
+	interface IDriverLicense {
 		[Export ("Country", ArgumentSemantic.Retain)]
 		string Country { set; }
 
@@ -34,5 +34,11 @@ namespace DriverLicenseParser {
 
 		[Export ("Specification", ArgumentSemantic.Retain)]
 		string Specification { set; }
+
+		[Export ("parseDLString:hideSerialAlert:")]
+		bool ParseDLString (string dlString, bool hideSerialAlert);
+
+		[Export ("fields")]
+		NSDictionary Fields { get; }
 	}
 }

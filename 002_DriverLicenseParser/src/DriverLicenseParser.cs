@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using Foundation;
+using UIKit;
+
+namespace DriverLicenseParser {
+	/// <summary>
+	/// The driver's licence parser: reads the AAMVA text of a licence's barcode into its fields. It
+	/// works only with the user's serial stored under DriverLicenseParserCurrentSerial.
+	/// </summary>
+	[Register ("DriverLicense")]
+	public class DriverLicense : NSObject, IDriverLicense {
+		const string SerialKey = "DriverLicenseParserCurrentSerial";
+
+		public string Country { get; set; }
+
+		public string CountryCode { get; set; }
+
+		public string IIN { get; set; }
+
+		public string JurisdictionCode { get; set; }
+
+		public string ParserName { get; set; }
+
+		public NSDictionary Raw_parsed_fields { get; set; }
+
+		public string Specification { get; set; }
+
+		public NSDictionary Fields => Raw_parsed_fields;
+
+		/// <summary>
+		/// Header: "@" LF RS CR "ANSI ", IIN (6), AAMVA version (2), jurisdiction version (2, not in
+		/// version 01), number of entries (2), then per subfile its type (2), offset (4) and length
+		/// (4), the offset counted from the start of the text. Elements of the DL subfile are a
+		/// three-letter ID and a value, each ended by LF, the subfile by CR.
+		/// </summary>
+		public bool ParseDLString (string dlString, bool hideSerialAlert)
+		{
+			if (!HasSerial (hideSerialAlert))
+				return false;
+			int header = dlString.IndexOf ("ANSI ", StringComparison.Ordinal);
+			if (header < 0)
+				return false;
+			try {
+				string iin = dlString.Substring (header + 5, 6);
+				int entries = header + 13 + (dlString.Substring (header + 11, 2) == "01" ? 0 : 2);
+				int count = int.Parse (dlString.Substring (entries, 2));
+				for (int i = 0; i < count; i++) {
+					string designator = dlString.Substring (entries + 2 + 10 * i, 10);
+					if (!designator.StartsWith ("DL", StringComparison.Ordinal))
+						continue;
+					string subfile = dlString.Substring (int.Parse (designator.Substring (2, 4)), int.Parse (designator.Substring (6, 4)));
+					if (!subfile.StartsWith ("DL", StringComparison.Ordinal))
+						return false;
+					var keys = new List<object> { "IIN" };
+					var values = new List<object> { iin };
+					foreach (string element in subfile.Substring (2).TrimEnd ('\r').Split ('\n')) {
+						if (element.Length >= 3) {
+							keys.Add (element.Substring (0, 3));
+							values.Add (element.Substring (3));
+						}
+					}
+					IIN = iin;
+					Raw_parsed_fields = NSDictionary.FromObjectsAndKeys (values.ToArray (), keys.ToArray ());
+					return true;
+				}
+			} catch (Exception e) when (e is FormatException || e is ArgumentOutOfRangeException) {
+			}
+			return false;
+		}
+
+		static bool HasSerial (bool hideSerialAlert)
+		{
+			if (!string.IsNullOrWhiteSpace (NSUserDefaults.StandardUserDefaults.StringForKey (SerialKey)))
+				return true;
+			if (!hideSerialAlert)
+				new UIAlertView ("DriverLicenseParser", "No serial number is stored.", null, "OK").Show ();
+			return false;
+		}
+	}
+}

@@ -1,0 +1,93 @@
+// Stand-in for the iOS SDK's CoreGraphics, CoreAnimation and CoreFoundation, which don't exist on
+// Linux: only the members that parserTest and its two libraries call (README).
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Foundation;
+using UIKit;
+
+namespace CoreGraphics
+{
+	public struct CGPoint
+	{
+		public CGPoint (double x, double y)
+		{
+			X = x;
+			Y = y;
+		}
+
+		public double X { get; }
+
+		public double Y { get; }
+	}
+
+	public struct CGSize
+	{
+		public double Width { get; set; }
+
+		public double Height { get; set; }
+	}
+
+	public struct CGRect
+	{
+		public CGRect (double x, double y, double width, double height)
+		{
+			Location = new CGPoint (x, y);
+			Size = new CGSize { Width = width, Height = height };
+		}
+
+		public CGPoint Location { get; }
+
+		public CGSize Size { get; }
+	}
+
+	public class CGImage : NSObject
+	{
+	}
+}
+
+namespace CoreAnimation
+{
+	public class CALayer : NSObject
+	{
+		readonly List<CALayer> sublayers = new List<CALayer> ();
+
+		public bool Hidden { get; set; }
+
+		public CoreGraphics.CGRect Frame { get; set; }
+
+		public void AddSublayer (CALayer layer)
+		{
+			lock (sublayers)
+				sublayers.Add (layer);
+		}
+	}
+}
+
+namespace CoreFoundation
+{
+	public enum DispatchQueuePriority
+	{
+		High = 2,
+		Default = 0,
+		Low = -2,
+	}
+
+	// The main queue runs on UIApplication's run loop; a global queue on the thread pool.
+	public class DispatchQueue : NSObject
+	{
+		static readonly DispatchQueue global = new DispatchQueue ();
+
+		public static DispatchQueue MainQueue { get; } = new DispatchQueue ();
+
+		public static DispatchQueue GetGlobalQueue (DispatchQueuePriority priority) => global;
+
+		public void DispatchAsync (Action action)
+		{
+			if (this == MainQueue)
+				UIApplication.Post (action);
+			else
+				ThreadPool.QueueUserWorkItem (_ => action ());
+		}
+	}
+}

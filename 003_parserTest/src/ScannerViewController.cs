@@ -12,6 +12,7 @@ using UIKit;
 using CoreFoundation;
 using CoreAnimation;
 using DriverLicenseParser;
+using CameraLib;
 using ObjCRuntime;
 using System.Runtime.InteropServices;
 using System.Drawing;
@@ -30,6 +31,8 @@ namespace parserTest
 			base.ViewDidLoad ();
 			_prevLayer = null;
 			NSNotificationCenter.DefaultCenter.AddObserver(new NSString("DecoderResultNotification"), decodeResultNotification);
+			NSNotificationCenter.DefaultCenter.AddObserver(AVCaptureSession.DidStartRunningNotification, onVideoStart);
+			NSNotificationCenter.DefaultCenter.AddObserver(AVCaptureSession.DidStopRunningNotification, onVideoStop);
 		}
 
         public override void DidReceiveMemoryWarning()
@@ -91,23 +94,22 @@ namespace parserTest
                         break;
                 }   
                         
-                // This allocation is immediately replaced by the base address below, so the value
-                // of width times height is never used.
-                IntPtr frameBuffer = new IntPtr(width * height);
-                frameBuffer = baseAddress;
-                // After unlocking, the base address is no longer guaranteed to point at this
-                // frame's pixels.
+                // A copy of the frame's pixels, since the base address is valid only until Unlock;
+                // the background block frees it.
+                IntPtr frameBuffer = Marshal.AllocHGlobal(width * height);
+                unsafe { Buffer.MemoryCopy((void*)baseAddress, (void*)frameBuffer, width * height, width * height); }
                 pixelBuffer.Unlock(0);
 
 
                 DispatchQueue.GetGlobalQueue( DispatchQueuePriority.High ).DispatchAsync(() => {                                      
 
-                    NSString result = new NSString("asdasdas");
+                    // 4 is NSUTF8StringEncoding.
+                    NSString result = new Barcode2DScanner().ScanGrayscaleImage(frameBuffer, width, height, 4);
                     Marshal.FreeHGlobal(frameBuffer);                               
                     Console.WriteLine("Frame decoded");
 
-                    // The placeholder string is always longer than 4, so this branch always posts
-                    // a result and stops the session.
+                    // A decoded text longer than 4 characters is posted and stops the session;
+                    // otherwise the next frame is tried.
                     if (result.Length > 4)
                     {
                         ScannerViewController.state = eMainScreenState.CAMERA;
@@ -170,6 +172,7 @@ namespace parserTest
         /// Recentres focus slightly off centre and triggers a single autofocus; configuration must
         /// be locked first or the setters throw.
         /// </summary>
+        [Export ("reFocus")]
         private void reFocus(){
             
             NSError err;

@@ -69,11 +69,11 @@ namespace parserTest
         }
 
         /// <summary>
-        /// Placeholder handler; it does not open the scanner screen.
+        /// Opens the scanner screen.
         /// </summary>
         void HandleTouchUpInsideCamera(object sender, EventArgs e)
         {
-            Console.Write( "hi" );
+            PresentViewController(new ScannerViewController(), true, null);
         }
 	}
 }

@@ -1,6 +1,13 @@
 // Stand-in for the iOS SDK's AVFoundation, CoreVideo and CoreMedia, which don't exist on Linux:
-// only the members that parserTest and its two libraries call (README).
+// only the members that parserTest and its two libraries call (README). The one camera films the
+// grayscale PGM (P5) picture named by CAMERA_FRAME, or blank grey 640x480 frames when it is unset.
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
 using CoreAnimation;
 using CoreFoundation;
 using CoreGraphics;
@@ -46,7 +53,38 @@ namespace AVFoundation
 
 	public class AVCaptureDevice : NSObject
 	{
-		public static AVCaptureDevice DefaultDeviceWithMediaType (string mediaType) => new AVCaptureDevice ();
+		internal int Width = 640, Height = 480;
+		internal byte[] Pixels = Enumerable.Repeat ((byte) 128, 640 * 480).ToArray ();
+
+		public static AVCaptureDevice DefaultDeviceWithMediaType (string mediaType)
+		{
+			var device = new AVCaptureDevice ();
+			var path = Environment.GetEnvironmentVariable ("CAMERA_FRAME");
+			if (string.IsNullOrEmpty (path))
+				return device;
+			// P5 header: "P5", width, height and maximum value, each followed by white space; "#"
+			// starts a comment to the end of the line.
+			var data = File.ReadAllBytes (path);
+			var fields = new List<string> ();
+			int pos = 0;
+			while (fields.Count < 4) {
+				if (data [pos] == '#')
+					while (data [pos] != '\n')
+						pos++;
+				int start = pos;
+				while (!char.IsWhiteSpace ((char) data [pos]))
+					pos++;
+				if (pos > start)
+					fields.Add (Encoding.ASCII.GetString (data, start, pos - start));
+				pos++;
+			}
+			if (fields [0] != "P5")
+				throw new InvalidDataException (path + " is no binary PGM (P5) picture");
+			device.Width = int.Parse (fields [1]);
+			device.Height = int.Parse (fields [2]);
+			device.Pixels = data.AsSpan (pos, device.Width * device.Height).ToArray ();
+			return device;
+		}
 
 		public bool FocusPointOfInterestSupported => true;
 
@@ -79,7 +117,9 @@ namespace AVFoundation
 
 	public class AVCaptureDeviceInput : AVCaptureInput
 	{
-		public static AVCaptureDeviceInput FromDevice (AVCaptureDevice device) => new AVCaptureDeviceInput ();
+		internal AVCaptureDevice Device;
+
+		public static AVCaptureDeviceInput FromDevice (AVCaptureDevice device) => new AVCaptureDeviceInput { Device = device };
 	}
 
 	public class AVCaptureOutput : NSObject
@@ -108,6 +148,9 @@ namespace AVFoundation
 	public class AVCaptureVideoDataOutput : AVCaptureOutput
 	{
 		readonly AVCaptureConnection connection = new AVCaptureConnection ();
+		AVCaptureVideoDataOutputSampleBufferDelegate sampleBufferDelegate;
+		DispatchQueue queue;
+		int pending;
 
 		public AVVideoSettingsUncompressed UncompressedVideoSetting { get; set; }
 
@@ -115,9 +158,24 @@ namespace AVFoundation
 
 		public void SetSampleBufferDelegate (AVCaptureVideoDataOutputSampleBufferDelegate sampleBufferDelegate, DispatchQueue sampleBufferCallbackQueue)
 		{
+			this.sampleBufferDelegate = sampleBufferDelegate;
+			queue = sampleBufferCallbackQueue;
 		}
 
 		public AVCaptureConnection ConnectionFromMediaType (string mediaType) => connection;
+
+		// Hands a frame to the delegate on its queue; a late one, while the last is still pending,
+		// is dropped if asked.
+		internal void Deliver (AVCaptureDevice device)
+		{
+			if (sampleBufferDelegate == null || Interlocked.Exchange (ref pending, 1) == 1 && AlwaysDiscardsLateVideoFrames)
+				return;
+			var pixelBuffer = new CVPixelBuffer (UncompressedVideoSetting?.PixelFormatType ?? default, device.Width, device.Height, device.Pixels);
+			queue.DispatchAsync (() => {
+				sampleBufferDelegate.DidOutputSampleBuffer (this, new CMSampleBuffer (pixelBuffer), connection);
+				pending = 0;
+			});
+		}
 	}
 
 	public class AVCaptureSession : NSObject
@@ -130,24 +188,43 @@ namespace AVFoundation
 
 		public static NSString DidStopRunningNotification { get; } = new NSString ("AVCaptureSessionDidStopRunningNotification");
 
+		internal static int RunningCount;
+		readonly List<AVCaptureVideoDataOutput> outputs = new List<AVCaptureVideoDataOutput> ();
+		AVCaptureDevice device;
+		Timer timer;
+
 		public NSString SessionPreset { get; set; }
 
 		public bool CanSetSessionPreset (NSString preset) => true;
 
 		public void AddInput (AVCaptureInput input)
 		{
+			device = ((AVCaptureDeviceInput) input).Device;
 		}
 
 		public void AddOutput (AVCaptureOutput output)
 		{
+			outputs.Add ((AVCaptureVideoDataOutput) output);
 		}
 
+		// Films a frame about every 1/15 s for each output.
 		public void StartRunning ()
 		{
+			if (timer != null)
+				return;
+			Interlocked.Increment (ref RunningCount);
+			timer = new Timer (_ => outputs.ForEach (output => output.Deliver (device)), null, 0, 1000 / 15);
+			NSNotificationCenter.DefaultCenter.PostNotificationName (DidStartRunningNotification, this);
 		}
 
 		public void StopRunning ()
 		{
+			if (timer == null)
+				return;
+			timer.Dispose ();
+			timer = null;
+			Interlocked.Decrement (ref RunningCount);
+			NSNotificationCenter.DefaultCenter.PostNotificationName (DidStopRunningNotification, this);
 		}
 	}
 
@@ -181,8 +258,19 @@ namespace CoreVideo
 	{
 	}
 
+	// Its pixels are at BaseAddress only while it is locked.
 	public class CVPixelBuffer : CVImageBuffer
 	{
+		readonly byte[] pixels;
+
+		internal CVPixelBuffer (CVPixelFormatType pixelFormatType, int width, int height, byte[] pixels)
+		{
+			PixelFormatType = pixelFormatType;
+			Width = BytesPerRow = width;
+			Height = height;
+			this.pixels = pixels;
+		}
+
 		public CVPixelFormatType PixelFormatType { get; }
 
 		public nint Width { get; }
@@ -191,14 +279,18 @@ namespace CoreVideo
 
 		public nint BytesPerRow { get; }
 
-		public IntPtr BaseAddress { get; }
+		public IntPtr BaseAddress { get; private set; }
 
 		public void Lock (CVPixelBufferLock lockFlags)
 		{
+			BaseAddress = Marshal.AllocHGlobal (pixels.Length);
+			Marshal.Copy (pixels, 0, BaseAddress, pixels.Length);
 		}
 
 		public void Unlock (CVPixelBufferLock unlockFlags)
 		{
+			Marshal.FreeHGlobal (BaseAddress);
+			BaseAddress = IntPtr.Zero;
 		}
 	}
 }
@@ -220,6 +312,13 @@ namespace CoreMedia
 
 	public class CMSampleBuffer : NSObject
 	{
-		public CVImageBuffer GetImageBuffer () => null;
+		readonly CVImageBuffer imageBuffer;
+
+		internal CMSampleBuffer (CVImageBuffer imageBuffer)
+		{
+			this.imageBuffer = imageBuffer;
+		}
+
+		public CVImageBuffer GetImageBuffer () => imageBuffer;
 	}
 }

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
+using AVFoundation;
 using CoreAnimation;
 using CoreGraphics;
 using Foundation;
@@ -63,12 +64,18 @@ namespace UIKit
 				Post (() => inputEnded = true);
 			}) { IsBackground = true }.Start ();
 
+			// At the end of input it waits until the main queue is empty and no capture session
+			// runs, 10 s at most.
+			DateTime? endBy = null;
 			while (true) {
 				NSTimer.FireDue ();
-				if (mainQueue.TryTake (out var action, 10))
+				if (mainQueue.TryTake (out var action, 10)) {
 					action ();
-				else if (inputEnded)
-					break;
+				} else if (inputEnded) {
+					endBy ??= DateTime.Now.AddSeconds (10);
+					if (AVCaptureSession.RunningCount == 0 || DateTime.Now > endBy)
+						break;
+				}
 			}
 			appDelegate.WillTerminate (application);
 		}

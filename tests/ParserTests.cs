@@ -65,5 +65,25 @@ namespace Tests
 			Assert.False (new DriverLicense ().ParseDLString ("DAQD1\nDCSDOE\n", true));
 			Assert.False (new DriverLicense ().ParseDLString (licence.Replace ("0001DL0031", "0001ID0031"), true));
 		}
+
+		[Fact]
+		public void CaptureByCameraGivesTheFilmedLicence ()
+		{
+			Environment.SetEnvironmentVariable ("CAMERA_FRAME", Path.Combine (AppContext.BaseDirectory, "license.pgm"));
+			NSUserDefaults.StandardUserDefaults.SetString ("test serial", SerialKey);
+
+			var licence = new DriverLicense ().CaptureByCamera (new UIView (), true) as DriverLicense;
+
+			Assert.Contains ("    DCS = SAMPLE;\n", licence.Fields.Description);
+		}
+
+		[Fact]
+		public void CaptureByCameraRefusesWithoutSerialAndThrowsWithoutView ()
+		{
+			NSUserDefaults.StandardUserDefaults.SetString ("", SerialKey);
+
+			Assert.Null (new DriverLicense ().CaptureByCamera (new UIView (), true));
+			Assert.Throws<ArgumentNullException> (() => new DriverLicense ().CaptureByCamera (null, true));
+		}
 	}
 }

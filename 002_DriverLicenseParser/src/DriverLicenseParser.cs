@@ -1,5 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using AVFoundation;
+using CameraLib;
+using CoreFoundation;
+using CoreMedia;
+using CoreVideo;
 using Foundation;
 using UIKit;
 
@@ -67,6 +73,50 @@ namespace DriverLicenseParser {
 			} catch (Exception e) when (e is FormatException || e is ArgumentOutOfRangeException) {
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// The class method behind DriverLicense_Camera.CaptureByCamera: films with the default camera,
+		/// its preview in camView's layer, and gives the first licence that a frame's barcode holds,
+		/// or null when none is seen within about two seconds.
+		/// </summary>
+		[Export ("captureByCamera:hideSerialAlert:")]
+		static NSObject CaptureByCamera (UIView camView, bool hideSerialAlert)
+		{
+			if (!HasSerial (hideSerialAlert))
+				return null;
+			var session = new AVCaptureSession ();
+			session.AddInput (AVCaptureDeviceInput.FromDevice (AVCaptureDevice.DefaultDeviceWithMediaType (AVMediaType.Video)));
+			var output = new AVCaptureVideoDataOutput { AlwaysDiscardsLateVideoFrames = true };
+			var recorder = new LicenseRecorder ();
+			output.SetSampleBufferDelegate (recorder, new DispatchQueue ("DriverLicenseCapture"));
+			session.AddOutput (output);
+			camView.Layer.AddSublayer (new AVCaptureVideoPreviewLayer (session));
+			session.StartRunning ();
+			recorder.Captured.Wait (TimeSpan.FromSeconds (2));
+			session.StopRunning ();
+			return recorder.License;
+		}
+
+		class LicenseRecorder : AVCaptureVideoDataOutputSampleBufferDelegate {
+			internal readonly ManualResetEventSlim Captured = new ManualResetEventSlim ();
+			internal DriverLicense License;
+
+			public override void DidOutputSampleBuffer (AVCaptureOutput captureOutput, CMSampleBuffer sampleBuffer, AVCaptureConnection connection)
+			{
+				if (Captured.IsSet)
+					return;
+				var pixelBuffer = (CVPixelBuffer) sampleBuffer.GetImageBuffer ();
+				pixelBuffer.Lock (CVPixelBufferLock.ReadOnly);
+				// 4 is NSUTF8StringEncoding.
+				string text = new Barcode2DScanner ().ScanGrayscaleImage (pixelBuffer.BaseAddress, (int) pixelBuffer.BytesPerRow, (int) pixelBuffer.Height, 4);
+				pixelBuffer.Unlock (CVPixelBufferLock.ReadOnly);
+				var license = new DriverLicense ();
+				if (license.ParseDLString (text, true)) {
+					License = license;
+					Captured.Set ();
+				}
+			}
 		}
 
 		static bool HasSerial (bool hideSerialAlert)

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Foundation;
 using UIKit;
 
@@ -73,10 +74,21 @@ namespace CoreFoundation
 		Low = -2,
 	}
 
-	// The main queue runs on UIApplication's run loop; a global queue on the thread pool.
+	// The main queue runs on UIApplication's run loop, a global queue on the thread pool, and a
+	// queue made with a label runs its blocks one at a time, in order.
 	public class DispatchQueue : NSObject
 	{
 		static readonly DispatchQueue global = new DispatchQueue ();
+		Task tail;
+
+		DispatchQueue ()
+		{
+		}
+
+		public DispatchQueue (string label)
+		{
+			tail = Task.CompletedTask;
+		}
 
 		public static DispatchQueue MainQueue { get; } = new DispatchQueue ();
 
@@ -86,8 +98,10 @@ namespace CoreFoundation
 		{
 			if (this == MainQueue)
 				UIApplication.Post (action);
-			else
+			else if (tail == null)
 				ThreadPool.QueueUserWorkItem (_ => action ());
+			else lock (this)
+				tail = tail.ContinueWith (_ => action ());
 		}
 	}
 }

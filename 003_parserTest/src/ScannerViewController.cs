@@ -252,7 +252,7 @@ namespace parserTest
             }
                                 
             
-            if (_device.RespondsToSelector(new Selector("setActiveVideoMinFrameDuration")))
+            if (_device.RespondsToSelector(new Selector("setActiveVideoMinFrameDuration:")))
             {
                 NSError err;
                 _device.LockForConfiguration(out err);

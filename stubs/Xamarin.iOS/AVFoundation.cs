@@ -94,7 +94,7 @@ namespace AVFoundation
 
 		public AVCaptureTorchMode TorchMode { get; set; }
 
-		public CMTime ActiveVideoMinFrameDuration { get; set; }
+		public CMTime ActiveVideoMinFrameDuration { get; [Export ("setActiveVideoMinFrameDuration:")] set; }
 
 		public bool LockForConfiguration (out NSError error)
 		{

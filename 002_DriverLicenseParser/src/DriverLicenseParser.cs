@@ -104,13 +104,18 @@ namespace DriverLicenseParser {
 
 			public override void DidOutputSampleBuffer (AVCaptureOutput captureOutput, CMSampleBuffer sampleBuffer, AVCaptureConnection connection)
 			{
-				if (Captured.IsSet)
+				// Each sample buffer is disposed, or the capture pool runs dry and frames stop.
+				if (Captured.IsSet) {
+					sampleBuffer.Dispose ();
 					return;
+				}
 				var pixelBuffer = (CVPixelBuffer) sampleBuffer.GetImageBuffer ();
 				pixelBuffer.Lock (CVPixelBufferLock.ReadOnly);
 				// 4 is NSUTF8StringEncoding.
 				string text = new Barcode2DScanner ().ScanGrayscaleImage (pixelBuffer.BaseAddress, (int) pixelBuffer.BytesPerRow, (int) pixelBuffer.Height, 4);
 				pixelBuffer.Unlock (CVPixelBufferLock.ReadOnly);
+				pixelBuffer.Dispose ();
+				sampleBuffer.Dispose ();
 				var license = new DriverLicense ();
 				if (license.ParseDLString (text, true)) {
 					License = license;

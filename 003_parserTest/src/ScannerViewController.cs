@@ -66,8 +66,11 @@ namespace parserTest
             {
                 // Frames arriving while another one is being handled, or outside scanning, are
                 // dropped here.
-                if (ScannerViewController.state != eMainScreenState.CAMERA)
+                if (ScannerViewController.state != eMainScreenState.CAMERA) {
+                    // Each sample buffer is disposed, or the capture pool runs dry and frames stop.
+                    sampleBuffer.Dispose();
                     return;
+                }
                 
                 if (state != eMainScreenState.CAMERA_DECODING) {
                     state = eMainScreenState.CAMERA_DECODING;
@@ -99,6 +102,8 @@ namespace parserTest
                 IntPtr frameBuffer = Marshal.AllocHGlobal(width * height);
                 unsafe { Buffer.MemoryCopy((void*)baseAddress, (void*)frameBuffer, width * height, width * height); }
                 pixelBuffer.Unlock(0);
+                pixelBuffer.Dispose();
+                sampleBuffer.Dispose();
 
 
                 DispatchQueue.GetGlobalQueue( DispatchQueuePriority.High ).DispatchAsync(() => {                                      

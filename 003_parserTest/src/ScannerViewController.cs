@@ -138,8 +138,7 @@ namespace parserTest
         }
 
 		/// <summary>
-		/// Capture is rebuilt on every appearance, so each visit adds another preview layer and
-		/// timer.
+		/// Capture is built on every appearance and released by ViewWillDisappear.
 		/// </summary>
 		public override void ViewWillAppear (bool animated)
 		{
@@ -149,10 +148,10 @@ namespace parserTest
 		}
 
 		/// <summary>
-		/// Lower-case name means UIKit never calls this as an override; it runs only if called
-		/// directly.
+		/// Stops the session and releases its preview layer and focus timer; ViewWillAppear builds
+		/// them again.
 		/// </summary>
-		public void viewWillDisappear (bool animated)
+		public override void ViewWillDisappear (bool animated)
 		{
 			base.ViewWillDisappear (animated);
 			stopScanning();
@@ -362,7 +361,11 @@ namespace parserTest
 
 		private void deinitCapture ()
 		{
-
+            if (_prevLayer == null)
+                return;
+            focusTimer.Invalidate();
+            _prevLayer.RemoveFromSuperLayer();
+            _prevLayer = null;
 		}
 
         /// <summary>

@@ -52,6 +52,7 @@ namespace CoreAnimation
 	public class CALayer : NSObject
 	{
 		readonly List<CALayer> sublayers = new List<CALayer> ();
+		CALayer superLayer;
 
 		public bool Hidden { get; set; }
 
@@ -61,6 +62,16 @@ namespace CoreAnimation
 		{
 			lock (sublayers)
 				sublayers.Add (layer);
+			layer.superLayer = this;
+		}
+
+		public void RemoveFromSuperLayer ()
+		{
+			if (superLayer == null)
+				return;
+			lock (superLayer.sublayers)
+				superLayer.sublayers.Remove (this);
+			superLayer = null;
 		}
 	}
 }

@@ -178,6 +178,12 @@ namespace Foundation
 			return timer;
 		}
 
+		public void Invalidate ()
+		{
+			lock (Scheduled)
+				Scheduled.Remove (this);
+		}
+
 		internal static void FireDue ()
 		{
 			NSTimer[] due;

@@ -78,15 +78,19 @@ namespace DriverLicenseParser {
 		/// <summary>
 		/// The class method behind DriverLicense_Camera.CaptureByCamera: films with the default camera,
 		/// its preview in camView's layer, and gives the first licence that a frame's barcode holds,
-		/// or null when none is seen within about two seconds.
+		/// or null when none is seen within about two seconds or there is no camera to film with.
 		/// </summary>
 		[Export ("captureByCamera:hideSerialAlert:")]
 		static NSObject CaptureByCamera (UIView camView, bool hideSerialAlert)
 		{
 			if (!HasSerial (hideSerialAlert))
 				return null;
+			var device = AVCaptureDevice.DefaultDeviceWithMediaType (AVMediaType.Video);
+			var input = device == null ? null : AVCaptureDeviceInput.FromDevice (device);
+			if (input == null)
+				return null;
 			var session = new AVCaptureSession ();
-			session.AddInput (AVCaptureDeviceInput.FromDevice (AVCaptureDevice.DefaultDeviceWithMediaType (AVMediaType.Video)));
+			session.AddInput (input);
 			var output = new AVCaptureVideoDataOutput { AlwaysDiscardsLateVideoFrames = true };
 			var recorder = new LicenseRecorder ();
 			output.SetSampleBufferDelegate (recorder, new DispatchQueue ("DriverLicenseCapture"));

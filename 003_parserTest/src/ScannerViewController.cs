@@ -221,10 +221,13 @@ namespace parserTest
 		private void initCapture ()
 		{
             this._device = AVCaptureDevice.DefaultDeviceWithMediaType(AVMediaType.Video);
-                        
-            // FromDevice gives null when no camera is available or access is denied, and AddInput
-            // then fails.
+            // With no camera, or with access denied (FromDevice gives null), the screen stays
+            // without capture and preview layer.
+            if (this._device == null)
+                return;
             AVCaptureDeviceInput input = AVCaptureDeviceInput.FromDevice( this._device );
+            if (input == null)
+                return;
 
             AVCaptureVideoDataOutput output = new AVCaptureVideoDataOutput();
             AVVideoSettingsUncompressed settingsUncomp = new AVVideoSettingsUncompressed();
@@ -342,6 +345,8 @@ namespace parserTest
 
 		private void startScanning ()
 		{
+			if (_prevLayer == null)
+				return;
             // The state is set to CAMERA only after StartRunning returns, so no frames are handled
             // during startup.
             state = eMainScreenState.LAUNCHING_CAMERA;
@@ -354,6 +359,8 @@ namespace parserTest
 
 		private void stopScanning()
 		{
+			if (_prevLayer == null)
+				return;
 			_captureSession.StopRunning ();
             state = eMainScreenState.NORMAL;
             ((CALayer)_prevLayer).Hidden = true;

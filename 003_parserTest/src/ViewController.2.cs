@@ -67,7 +67,7 @@ namespace parserTest
 			{
 				ex = ex.InnerException;
 
-				if (ex == null)
+				if (ex != null)
 				{
 					throw ex;
 				}

@@ -352,7 +352,7 @@ namespace parserTest
             state = eMainScreenState.LAUNCHING_CAMERA;
 
 			_captureSession.StartRunning ();
-            ((CALayer)_prevLayer).Hidden = false;
+            _prevLayer.Hidden = false;
             state = eMainScreenState.CAMERA;
 
 		}
@@ -363,7 +363,7 @@ namespace parserTest
 				return;
 			_captureSession.StopRunning ();
             state = eMainScreenState.NORMAL;
-            ((CALayer)_prevLayer).Hidden = true;
+            _prevLayer.Hidden = true;
 		}
 
 		private void deinitCapture ()

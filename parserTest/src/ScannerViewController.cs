@@ -122,8 +122,7 @@ namespace parserTest
                         // observer handler and UI work belong.
                         DispatchQueue.MainQueue.DispatchAsync(() => {                               
                             _captureSession.StopRunning();
-                            NSNotificationCenter center = NSNotificationCenter.DefaultCenter;
-                            center.PostNotificationName("DecoderResultNotification", result);
+                            NSNotificationCenter.DefaultCenter.PostNotificationName("DecoderResultNotification", result);
                             }
                         );
 

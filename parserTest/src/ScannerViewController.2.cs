@@ -18,7 +18,7 @@ namespace parserTest
         public override void ViewDidLoad()
         {
             base.ViewDidLoad();
-            CustomeOverlay();
+            CustomOverlay();
         }
 
         public override void DidReceiveMemoryWarning()
@@ -111,7 +111,7 @@ namespace parserTest
 				View.Layer.AddSublayer(previewLayer);
 			}
 		}
-        void CustomeOverlay()
+        void CustomOverlay()
         {
         }
 		void onVideoStart(NSNotification notification)

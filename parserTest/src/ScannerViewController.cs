@@ -306,10 +306,10 @@ namespace parserTest
             // invalidated.
             focusTimer = NSTimer.CreateScheduledTimer( 1.0 , this, new Selector("reFocus"), null , true);
 
-            CustomeOverlay();
+            CustomOverlay();
 		}
             
-        private void CustomeOverlay(){
+        private void CustomOverlay(){
             
 
         }

@@ -76,7 +76,7 @@ namespace parserTest
                     state = eMainScreenState.CAMERA_DECODING;
                 }
                 CVPixelBuffer pixelBuffer = sampleBuffer.GetImageBuffer() as CVPixelBuffer ;
-                pixelBuffer.Lock(0);
+                pixelBuffer.Lock(CVPixelBufferLock.None);
 
                 baseAddress = pixelBuffer.BaseAddress;
 
@@ -101,7 +101,7 @@ namespace parserTest
                 // the background block frees it.
                 IntPtr frameBuffer = Marshal.AllocHGlobal(width * height);
                 unsafe { Buffer.MemoryCopy((void*)baseAddress, (void*)frameBuffer, width * height, width * height); }
-                pixelBuffer.Unlock(0);
+                pixelBuffer.Unlock(CVPixelBufferLock.None);
                 pixelBuffer.Dispose();
                 sampleBuffer.Dispose();
 

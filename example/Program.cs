@@ -27,7 +27,7 @@ namespace Example
 			int width = int.Parse (header [1]), height = int.Parse (header [2]);
 			var pixels = GCHandle.Alloc (picture, GCHandleType.Pinned);
 			// 4 is NSUTF8StringEncoding.
-			Console.WriteLine ("Scanned: " + scanner.ScanGrayscaleImage (pixels.AddrOfPinnedObject () + picture.Length - width * height, width, height, 4));
+			Console.WriteLine ("Scanned: " + scanner.ScanGrayscaleImage (pixels.AddrOfPinnedObject () + picture.Length - width * height, width, height, (nuint) NSStringEncoding.UTF8));
 			pixels.Free ();
 
 			NSUserDefaults.StandardUserDefaults.SetString (args [2], "DriverLicenseParserCurrentSerial");

@@ -49,7 +49,7 @@ namespace Tests
 		{
 			var picture = GCHandle.Alloc (new byte [640 * 480], GCHandleType.Pinned);
 			try {
-				Assert.Equal ("", new Barcode2DScanner ().ScanGrayscaleImage (picture.AddrOfPinnedObject (), 640, 480, 4).ToString ());
+				Assert.Equal ("", new Barcode2DScanner ().ScanGrayscaleImage (picture.AddrOfPinnedObject (), 640, 480, (nuint) NSStringEncoding.UTF8).ToString ());
 			} finally {
 				picture.Free ();
 			}

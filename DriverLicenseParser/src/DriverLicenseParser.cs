@@ -115,8 +115,7 @@ namespace DriverLicenseParser {
 				}
 				var pixelBuffer = (CVPixelBuffer) sampleBuffer.GetImageBuffer ();
 				pixelBuffer.Lock (CVPixelBufferLock.ReadOnly);
-				// 4 is NSUTF8StringEncoding.
-				string text = new Barcode2DScanner ().ScanGrayscaleImage (pixelBuffer.BaseAddress, (int) pixelBuffer.BytesPerRow, (int) pixelBuffer.Height, 4);
+				string text = new Barcode2DScanner ().ScanGrayscaleImage (pixelBuffer.BaseAddress, (int) pixelBuffer.BytesPerRow, (int) pixelBuffer.Height, (nuint) NSStringEncoding.UTF8);
 				pixelBuffer.Unlock (CVPixelBufferLock.ReadOnly);
 				pixelBuffer.Dispose ();
 				sampleBuffer.Dispose ();

@@ -108,8 +108,7 @@ namespace parserTest
 
                 DispatchQueue.GetGlobalQueue( DispatchQueuePriority.High ).DispatchAsync(() => {                                      
 
-                    // 4 is NSUTF8StringEncoding.
-                    NSString result = new Barcode2DScanner().ScanGrayscaleImage(frameBuffer, width, height, 4);
+                    NSString result = new Barcode2DScanner().ScanGrayscaleImage(frameBuffer, width, height, (nuint)NSStringEncoding.UTF8);
                     Marshal.FreeHGlobal(frameBuffer);                               
                     Console.WriteLine("Frame decoded");
 

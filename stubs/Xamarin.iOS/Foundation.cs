@@ -7,6 +7,11 @@ using ObjCRuntime;
 
 namespace Foundation
 {
+	public enum NSStringEncoding : ulong
+	{
+		UTF8 = 4,
+	}
+
 	[AttributeUsage (AttributeTargets.Class)]
 	public sealed class RegisterAttribute : Attribute
 	{
